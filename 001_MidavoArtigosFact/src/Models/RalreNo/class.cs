@@ -1,0 +1,7 @@
+namespace Midavo.ArtigosFact.Models.RalreNo;
+
+public class Class
+{
+    public string Code { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+}
