@@ -36,22 +36,17 @@ public class SessionTests
         Assert.Equal("demo", (string)session["name"]!);
     }
 
-    [Fact]
-    public async Task SessionRenewsAnExpiredTokenAndSavesIt() {
-        using var app = new App(tokenLifetime: -60);
+    /// <summary>
+    /// GET session renews a token whose TokenExp has passed; GET renew always renews.
+    /// </summary>
+    [Theory]
+    [InlineData(-60, "/api/session")]
+    [InlineData(3600, "/api/renew")]
+    public async Task RenewalAnswersANewTokenAndSavesIt(int tokenLifetime, string path) {
+        using var app = new App(tokenLifetime);
         var client = await app.SignIn();
         var first = await App.Read(await client.GetAsync("/api/session"));
-        var response = await client.GetAsync("/api/session");
-        Assert.True(response.Headers.Contains("Set-Cookie"));
-        Assert.NotEqual((string)first["data"]!["accessToken"]!, (string)(await App.Read(response))["data"]!["accessToken"]!);
-    }
-
-    [Fact]
-    public async Task RenewAnswersANewTokenAndSavesIt() {
-        using var app = new App();
-        var client = await app.SignIn();
-        var first = await App.Read(await client.GetAsync("/api/session"));
-        var response = await client.GetAsync("/api/renew");
+        var response = await client.GetAsync(path);
         Assert.True(response.Headers.Contains("Set-Cookie"));
         Assert.NotEqual((string)first["data"]!["accessToken"]!, (string)(await App.Read(response))["data"]!["accessToken"]!);
     }
