@@ -32,7 +32,7 @@ namespace Midavo.WebApps.Extensions
             var plain = Encoding.UTF8.GetBytes(value);
             var output = new byte[NonceSize + TagSize + plain.Length];
             RandomNumberGenerator.Fill(output.AsSpan(0, NonceSize));
-            using (var aes = new AesGcm(SHA256.HashData(Encoding.UTF8.GetBytes(secret)), TagSize))
+            using (var aes = Cipher(secret))
             {
                 aes.Encrypt(output.AsSpan(0, NonceSize), plain, output.AsSpan(NonceSize + TagSize), output.AsSpan(NonceSize, TagSize));
             }
@@ -46,11 +46,16 @@ namespace Midavo.WebApps.Extensions
         {
             var input = Base64Url.DecodeFromChars(value);
             var plain = new byte[input.Length - NonceSize - TagSize];
-            using (var aes = new AesGcm(SHA256.HashData(Encoding.UTF8.GetBytes(secret)), TagSize))
+            using (var aes = Cipher(secret))
             {
                 aes.Decrypt(input.AsSpan(0, NonceSize), input.AsSpan(NonceSize + TagSize), input.AsSpan(NonceSize, TagSize), plain);
             }
             return Encoding.UTF8.GetString(plain);
+        }
+
+        private static AesGcm Cipher(string secret)
+        {
+            return new AesGcm(SHA256.HashData(Encoding.UTF8.GetBytes(secret)), TagSize);
         }
     }
 }
