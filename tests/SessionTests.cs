@@ -51,6 +51,22 @@ public class SessionTests
         Assert.NotEqual((string)first["data"]!["accessToken"]!, (string)(await App.Read(response))["data"]!["accessToken"]!);
     }
 
+    /// <summary>
+    /// GET session renews a token that the service refuses before its TokenExp, here one issued by
+    /// another run of the service.
+    /// </summary>
+    [Fact]
+    public async Task SessionRenewsATokenTheServiceRefuses() {
+        using var first = new App();
+        using var second = new App();
+        var signIn = await first.CreateClient().PostAsJsonAsync("/api/signIn", new { userId = "demo", password = "demo-password" });
+        var client = second.CreateClient();
+        client.DefaultRequestHeaders.Add("Cookie", signIn.Headers.GetValues("Set-Cookie").First().Split(';')[0]);
+        var response = await client.GetAsync("/api/session");
+        Assert.True(response.Headers.Contains("Set-Cookie"));
+        Assert.NotEqual((string)(await App.Read(signIn))["data"]!["accessToken"]!, (string)(await App.Read(response))["data"]!["accessToken"]!);
+    }
+
     [Fact]
     public async Task SignOutDeletesTheCookie() {
         using var app = new App();
