@@ -33,10 +33,10 @@ public class AuthController : ControllerBase
             if (session.TokenExp < StringExtensions.UnixTime(DateTime.UtcNow) || !await _oauth.ValidateSession(session)) {
                 _logger.LogDebug($"[GET] /session: session not valid for user {session.Name}, trying to renew it instead");
                 var newSession = await _oauth.RenewUserSession(session);
-                var manager2 = getManager();
+                var manager = getManager();
                 // The renewed session must be saved, otherwise the client keeps the old one and
                 // the next request repeats the renewal.
-                manager2.Save(newSession);
+                manager.Save(newSession);
                 return newSession;
             }
             return session;
