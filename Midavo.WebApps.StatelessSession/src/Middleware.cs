@@ -72,7 +72,7 @@ namespace Midavo.WebApps.StatelessSession
         public void VerifyConfiguration()
         {
             var errorMessage = "StatelessSession middleware not properly configured";
-            if (_config.BasePath.isEmpty()) throw new Exception($"{errorMessage}: missing 'ApiPath';");
+            if (_config.BasePath.isEmpty()) throw new Exception($"{errorMessage}: missing 'BasePath';");
             if (_config.CookieName.isEmpty()) throw new Exception($"{errorMessage}: missing 'CookieName';");
             if (_config.CookieSecret.isEmpty()) throw new Exception($"{errorMessage}: missing 'CookieSecret';");
             // This length counts characters, not bytes, so the 16-character minimum is measured

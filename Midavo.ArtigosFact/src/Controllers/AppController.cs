@@ -54,7 +54,7 @@ public class AppController : ControllerBase
         var session = HttpContext.Features.Get<UserSession>()!;
         return new ApiResponse<IEnumerable<SClass>>(async () => {
             if (company.isEmpty()) throw new AllFieldsRequiredException();
-            _logger.LogDebug($"[GET] /company/slass: list company ({company})'s super-classes for user: {session.Name}");
+            _logger.LogDebug($"[GET] /company/sclass: list company ({company})'s super-classes for user: {session.Name}");
             return await _app.GetCompanySClasses(company ?? "", session);
         }, session, _logger);
     }
